@@ -1,0 +1,71 @@
+using WindowsClientBRARIVEL.Data.Model;
+using System;
+using System.Data.Entity;
+using System.Linq;
+
+namespace WindowsClientBRARIVEL.Data
+{
+    public class BRARIVELContext : DbContext
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public BRARIVELContext()
+        {
+        }
+
+
+        /// <summary>
+        /// Allow DBContext to save any Card Scan
+        /// </summary>
+        public DbSet<DBCardScan> CardScans { get; set; }
+
+        /// <summary>
+        /// Allow DBContext to save any Candidate data
+        /// </summary>
+        public DbSet<DBCompetence> Competences { get; set; }
+
+        /// <summary>
+        /// Allow DBContext to save and third Party App Data stored on the smart card or competence
+        /// </summary>
+        public DbSet<DBThirdPartyAppletData> ThirdPartyApplets { get; set; }
+        /// <summary>
+        /// Save all Entities stored in DB
+        /// </summary>
+        /// <returns></returns>
+        public override int SaveChanges()
+        {
+            // Filters the tracked entries to audited ones; the query is lazy and runs when the
+            // loop starts, before the base save writes anything.
+            var entries = ChangeTracker.Entries().Where(e => e.Entity is IAuditableEntity);
+            foreach (var entityEntry in entries)
+            {
+                var currentEntity = entityEntry.Entity as IAuditableEntity;
+                if (currentEntity != null)
+                {
+                    var currentUsername = System.Threading.Thread.CurrentPrincipal.Identity.Name;
+                    // One timestamp per entity, in local time, so a new record gets identical
+                    // created and updated times.
+                    var now = DateTime.Now;
+                    if (entityEntry.State == System.Data.Entity.EntityState.Added)
+                    {
+                        currentEntity.CreatedBy = currentUsername;
+                        currentEntity.CreatedDate = now;
+                    }
+                    else
+                    {
+                        // Records that are not new keep their stored creator and creation time,
+                        // even when the attached entity holds other values in those fields.
+                        Entry(currentEntity).Property(x => x.CreatedBy).IsModified = false;
+                        Entry(currentEntity).Property(x => x.CreatedDate).IsModified = false;
+                    }
+                    // Every audited entry reaching this point is stamped, whatever its state.
+                    currentEntity.UpdatedBy = currentUsername;
+                    currentEntity.UpdatedDate = now;
+                }
+            }
+            // Returns the base result, the number of state entries written.
+            return base.SaveChanges();
+        }
+    }
+}
