@@ -29,6 +29,16 @@ namespace WindowsClientBRARIVEL.Data
         /// Allow DBContext to save and third Party App Data stored on the smart card or competence
         /// </summary>
         public DbSet<DBThirdPartyAppletData> ThirdPartyApplets { get; set; }
+
+        /// <summary>
+        /// SQLite has no image or ntext type: the two columns are stored as blob and nvarchar.
+        /// </summary>
+        protected override void OnModelCreating(DbModelBuilder modelBuilder)
+        {
+            modelBuilder.Entity<DBCardScan>().Property(p => p.PhotoBytes).HasColumnType("blob");
+            modelBuilder.Entity<DBThirdPartyAppletData>().Property(p => p.Details).HasColumnType("nvarchar");
+        }
+
         /// <summary>
         /// Save all Entities stored in DB
         /// </summary>

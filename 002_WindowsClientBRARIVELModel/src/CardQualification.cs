@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Web;
+using System.Net;
 
 namespace WindowsClientBRARIVEL.Model
 {
@@ -31,7 +31,7 @@ namespace WindowsClientBRARIVEL.Model
         /// Setting this reparses every derived field; the getter returns the HTML-decoded form
         /// while the raw text is what gets split.
         /// </summary>
-        public string Text { get => HttpUtility.HtmlDecode(_text); set { _text = value; SplitText(); } }
+        public string Text { get => WebUtility.HtmlDecode(_text); set { _text = value; SplitText(); } }
 
         private void SplitText()
         {

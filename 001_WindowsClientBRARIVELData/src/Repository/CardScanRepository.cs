@@ -21,10 +21,13 @@ namespace WindowsClientBRARIVEL.Data.Repository {
         public CardScanRepository() {
             var config = new MapperConfiguration(cfg => {
                 cfg.CreateMap<BRARIVELAppletData, DBCardScan>()
-                 .ForMember(m => m.CardQualifications, opt => opt.MapFrom(src => src.CardQualifications))
+                 .ForMember(m => m.Competences, opt => opt.MapFrom(src => src.CardQualifications))
                  .ReverseMap()
-                 .ForMember(m => m.CardQualifications, opt => opt.MapFrom(src => src.CardQualifications))
+                 .ForMember(m => m.CardQualifications, opt => opt.MapFrom(src => src.Competences))
                  .ReverseMap();
+                cfg.CreateMap<CardQualification, DBCompetence>().ReverseMap();
+                cfg.CreateMap<ThirdPartyAppletData, DBThirdPartyAppletData>().ReverseMap();
+                cfg.CreateMap<DBCardScan, BRARIVELAppletDataLite>();
             });
             em = config.CreateMapper();
         }

@@ -1,0 +1,68 @@
+-- The tables and columns that Entity Framework maps BRARIVELContext to, for SQLite.
+CREATE TABLE IF NOT EXISTS DBCardScans (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    PhotoBytes blob,
+    ThumbnailBytes blob,
+    SchemeId nvarchar,
+    SerialNumber nvarchar,
+    RegNo nvarchar,
+    Title nvarchar,
+    Initial nvarchar,
+    Surname nvarchar,
+    Firstname nvarchar,
+    ExpiryDateStr nvarchar,
+    ExpiryDate datetime,
+    CancelledDateStr nvarchar,
+    SuspendedDateStr nvarchar,
+    Colour nvarchar,
+    Scheme nvarchar,
+    Type nvarchar,
+    IssuedBy nvarchar,
+    Foil nvarchar,
+    Top nvarchar,
+    Bottom nvarchar,
+    PrintDateStr nvarchar,
+    PrintDate datetime,
+    AppletName nvarchar,
+    LogoID nvarchar,
+    Env nvarchar,
+    CustomDataFieldsJson nvarchar,
+    CardScanStatus int NOT NULL,
+    RejectedMessage nvarchar,
+    Viewed bit NOT NULL,
+    QRText nvarchar,
+    QRInfo_FullName nvarchar,
+    SwipeDateTime datetime NOT NULL,
+    OfflineUpdatedSwipeDateTime datetime,
+    CardReadType int NOT NULL,
+    SyncAttempted bit NOT NULL,
+    OfflineRead bit NOT NULL,
+    FrontCardRenderBytes blob,
+    BackCardRenderBytes blob,
+    CreatedDate datetime NOT NULL,
+    CreatedBy nvarchar(256),
+    UpdatedDate datetime NOT NULL,
+    UpdatedBy nvarchar(256)
+);
+
+CREATE TABLE IF NOT EXISTS DBCompetences (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    Text nvarchar,
+    ExpiryDate datetime,
+    DBCardScanId uniqueidentifier NOT NULL REFERENCES DBCardScans(Id) ON DELETE CASCADE,
+    CreatedDate datetime NOT NULL,
+    CreatedBy nvarchar(256),
+    UpdatedDate datetime NOT NULL,
+    UpdatedBy nvarchar(256)
+);
+
+CREATE TABLE IF NOT EXISTS DBThirdPartyAppletDatas (
+    Id uniqueidentifier NOT NULL PRIMARY KEY,
+    AppletName nvarchar,
+    Details nvarchar,
+    DBCardScanId uniqueidentifier NOT NULL REFERENCES DBCardScans(Id) ON DELETE CASCADE,
+    CreatedDate datetime NOT NULL,
+    CreatedBy nvarchar(256),
+    UpdatedDate datetime NOT NULL,
+    UpdatedBy nvarchar(256)
+);
