@@ -59,8 +59,7 @@ namespace WindowsClientBRARIVEL.Tests
             var map = new ExeConfigurationFileMap { ExeConfigFilename = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile };
             var config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
             config.AppSettings.Settings.Remove(key);
-            if (value != null)
-                config.AppSettings.Settings.Add(key, value);
+            config.AppSettings.Settings.Add(key, value);
             config.Save(ConfigurationSaveMode.Modified);
         }
     }

@@ -270,7 +270,7 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
         {
             get
             {
-                return string.Format("There are {0} records", _trainingCourseList?.Count) + (_trainingCourseList?.Count != 1 ? "s" : string.Empty);
+                return string.Format("There are {0} record", _trainingCourseList?.Count) + (_trainingCourseList?.Count != 1 ? "s" : string.Empty);
             }
         }
     }

@@ -72,7 +72,7 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 				if (!String.IsNullOrEmpty(this._debugApplet.Details))
 				{
 					xmlAppletData.LoadXml(this._debugApplet.Details);
-					foreach (XmlNode node in xmlAppletData.SelectNodes("Course"))
+					foreach (XmlNode node in xmlAppletData.SelectNodes("//Course"))
 					{
 						course = new TrainingCourse();
 						course.AccreditedBy = node.Attributes["Accreditation"].Value;
