@@ -63,6 +63,9 @@ namespace WindowsClientBRARIVEL.Tests
             var dashboard = new DashboardPageViewModel(new CardScanService());
 
             Assert.Equal(new[] { "Adams", "Brown" }, dashboard.CompletedCardScanCollection.Select(r => r.Surname).OrderBy(s => s));
+            Service.Create(NewRead("Davis", CardScanStatus.Completed));
+            dashboard.RefreshCardList();
+            Assert.Equal(3, dashboard.CompletedCardScanCollection.Count);
             dashboard.FilterText = "BROWN";
             Assert.Equal("REG-Brown", dashboard.CompletedCardScanCollection.Single().RegNo);
             dashboard.FilterText = null;
@@ -72,8 +75,8 @@ namespace WindowsClientBRARIVEL.Tests
             dashboard.DeleteSelectedCard();
             Assert.Null(dashboard.SelectedCard);
             Assert.Null(Service.GetById(adams.Id));
-            Assert.Equal("Brown", dashboard.CompletedCardScanCollection.Single().Surname);
-            Assert.Equal("Brown", dashboard.LoadFilteredCardScansForExport().Single().Surname);
+            Assert.Equal(new[] { "Brown", "Davis" }, dashboard.CompletedCardScanCollection.Select(r => r.Surname).OrderBy(s => s));
+            Assert.Equal(2, dashboard.LoadFilteredCardScansForExport().Count);
 
             dashboard.ActiveTab = DashboardPageViewModel.CardDetailsTab.SKILLSIGHT;
             Assert.True(dashboard.SkillSightTabSelected);
