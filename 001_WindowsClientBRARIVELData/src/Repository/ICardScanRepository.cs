@@ -18,7 +18,6 @@ namespace WindowsClientBRARIVEL.Data.Repository {
         void DeleteAll();
         List<T> GetAll<T>();
         List<T> GetAllByStatus<T>(CardScanStatus cardScanStatus);
-        List<T> GetAll<T>(SortBy sortBy, CardScanStatus cardScanStatus);
         List<T> GetAllByFilter<T>(FilterBy filter, SortBy sortBy, CardScanStatus cardScanStatus, string filterText = null);
         int GetNoOfRejected();
         int GetNoOfPending();
