@@ -99,6 +99,10 @@ namespace WindowsClientBRARIVEL.Tests
             Assert.Equal("<Courses><Course/></Courses>", stored.SkillSightData.Details);
             Assert.Equal(created, stored.CreatedDate);
             Assert.True(stored.UpdatedDate > created);
+
+            // Marking a read that is already viewed writes nothing, so its update time stays.
+            Service.MarkCardScanAsViewed(read.Id);
+            Assert.Equal(stored.UpdatedDate, Service.GetById(read.Id).UpdatedDate);
         }
 
         [Fact]
@@ -193,14 +197,14 @@ namespace WindowsClientBRARIVEL.Tests
         }
 
         [Fact]
-        public void SearchTextIsLowerCasedAndLosesItsSpaces()
+        public void SearchTextIsLowerCasedAndMatchesAcrossTheNameFields()
         {
             Service.Create(NewRead("Smith", CardScanStatus.Completed));
             Service.Create(NewRead("Jones", CardScanStatus.Completed));
 
             Assert.Equal("Smith", Service.GetCardScans<BRARIVELAppletDataLite>(FilterBy.All, SortBy.None, CardScanStatus.Completed, " SM ITH").Single().Surname);
             Assert.Equal("Jones", Service.GetCardScans<BRARIVELAppletDataLite>(FilterBy.All, SortBy.None, CardScanStatus.Completed, "reg-jones").Single().Surname);
-            Assert.Empty(Service.GetCardScans<BRARIVELAppletDataLite>(FilterBy.All, SortBy.None, CardScanStatus.Completed, "mr s smith"));
+            Assert.Equal("Smith", Service.GetCardScans<BRARIVELAppletDataLite>(FilterBy.All, SortBy.None, CardScanStatus.Completed, "mr s smith").Single().Surname);
         }
     }
 }

@@ -45,9 +45,9 @@ namespace WindowsClientBRARIVEL.Data
         /// <returns></returns>
         public override int SaveChanges()
         {
-            // Filters the tracked entries to audited ones; the query is lazy and runs when the
-            // loop starts, before the base save writes anything.
-            var entries = ChangeTracker.Entries().Where(e => e.Entity is IAuditableEntity);
+            // Filters the tracked entries to audited ones that are added or changed; the query is
+            // lazy and runs when the loop starts, before the base save writes anything.
+            var entries = ChangeTracker.Entries().Where(e => e.Entity is IAuditableEntity && (e.State == EntityState.Added || e.State == EntityState.Modified));
             foreach (var entityEntry in entries)
             {
                 var currentEntity = entityEntry.Entity as IAuditableEntity;
@@ -69,7 +69,7 @@ namespace WindowsClientBRARIVEL.Data
                         Entry(currentEntity).Property(x => x.CreatedBy).IsModified = false;
                         Entry(currentEntity).Property(x => x.CreatedDate).IsModified = false;
                     }
-                    // Every audited entry reaching this point is stamped, whatever its state.
+                    // Every added or changed audited entry is stamped.
                     currentEntity.UpdatedBy = currentUsername;
                     currentEntity.UpdatedDate = now;
                 }

@@ -288,12 +288,12 @@ namespace WindowsClientBRARIVEL.Data.Repository {
 
                 // Null or empty text applies no search. Otherwise the text is lowercased and its
                 // spaces are removed, then matched as a substring of title, initial, surname and
-                // registration number joined with spaces. The search is applied after ordering and
-                // keeps that order.
+                // registration number joined without spaces. The search is applied after ordering
+                // and keeps that order.
                 if(!string.IsNullOrEmpty(filterText)) {
                     filterText = filterText.ToLower();
                     filterText = Regex.Replace(filterText, " ", "");
-                    data = data.Where(p => (p.Title + " " + p.Initial + " " + p.Surname + " " + p.RegNo).ToLower().Contains(filterText));
+                    data = data.Where(p => (p.Title + p.Initial + p.Surname + p.RegNo).ToLower().Contains(filterText));
                 }
 
                 var List = data.ToList();
