@@ -67,8 +67,7 @@ namespace WindowsClientBRARIVEL.Example
                 var courseSight = new CourseSightViewModel(service) { AppletData = read.CourseSightData, BrarivelNumber = read.RegNo };
                 courseSight.LoadAppletData();
                 Console.WriteLine("CourseSight for {0}: {1}", read.RegNo, courseSight.TrainingResultSummary);
-                // A Details that cannot be read leaves no list.
-                foreach (var course in courseSight.TrainingResultList ?? Enumerable.Empty<CourseSightViewModel.TrainingCourse>())
+                foreach (var course in courseSight.TrainingResultList)
                     Console.WriteLine("  {0} | {1} | completed {2:dd/MM/yyyy} | expires {3:dd/MM/yyyy}", course.CourseTitle, course.TrainingProvider, course.AchievementDate, course.ExpiryDate);
             }
             return 0;

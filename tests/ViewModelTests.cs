@@ -61,6 +61,8 @@ namespace WindowsClientBRARIVEL.Tests
             Service.Create(NewRead("Brown", CardScanStatus.Completed));
             Service.Create(NewRead("Clark", CardScanStatus.Pending));
             var dashboard = new DashboardPageViewModel(new CardScanService());
+            var notified = new List<string>();
+            dashboard.PropertyChanged += (sender, e) => notified.Add(e.PropertyName);
 
             Assert.Equal(new[] { "Adams", "Brown" }, dashboard.CompletedCardScanCollection.Select(r => r.Surname).OrderBy(s => s));
             Service.Create(NewRead("Davis", CardScanStatus.Completed));
@@ -83,9 +85,13 @@ namespace WindowsClientBRARIVEL.Tests
             Assert.False(dashboard.CoreDataTabSelected);
             dashboard.SelectedCamera = "Rear camera";
             Assert.Equal("Rear camera", ConfigSettings.SelectedCamera);
+            dashboard.SelectedCamera = null;
+            Assert.Null(dashboard.SelectedCamera);
 
+            notified.Clear();
             dashboard.DeleteAllCards();
             Assert.False(dashboard.CardsInList);
+            Assert.Contains("CardsInList", notified);
             Assert.Empty(Service.GetAll<BRARIVELAppletDataLite>());
         }
 
@@ -229,14 +235,14 @@ namespace WindowsClientBRARIVEL.Tests
         }
 
         [Fact]
-        public void CourseSightKeepsItsListOnBadJsonAndCountsOneRecord()
+        public void CourseSightEmptiesItsListOnBadJsonAndCountsOneRecord()
         {
             var viewModel = new CourseSightViewModel(new CardScanService()) { AppletData = StoredApplet("CourseSight", CourseSightJson) };
             viewModel.LoadAppletData();
 
             viewModel.AppletData = new ThirdPartyAppletData { Details = "{\"outcomes\": [" };
             viewModel.LoadAppletData();
-            Assert.Equal(3, viewModel.TrainingResultList.Count);
+            Assert.Empty(viewModel.TrainingResultList);
 
             viewModel.AppletData = new ThirdPartyAppletData { Details = "{\"outcomes\":[{\"course\":{\"title\":\"Only\"},\"courseOutcome\":{}}]}" };
             viewModel.LoadAppletData();

@@ -29,7 +29,7 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 
         /// <summary>
         /// AppletData must be set before this call. Any failure, including a null AppletData or
-        /// malformed JSON, is logged and swallowed, and TrainingResultList is then left as it was.
+        /// malformed JSON, is logged and swallowed, and TrainingResultList is then left empty.
         /// </summary>
         public void LoadAppletData()
         {
@@ -47,6 +47,7 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
             catch (Exception e)
             {
                 Logger.LogException(e);
+                TrainingResultList = new ObservableCollection<TrainingCourse>();
             }
         }
 

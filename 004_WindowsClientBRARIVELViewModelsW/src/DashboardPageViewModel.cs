@@ -53,11 +53,12 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
             {
                 _previousCardScans = value;
                 RaisePropertyChanged(nameof(CompletedCardScanCollection));
+                RaisePropertyChanged(nameof(CardsInList));
             }
         }
 
         /// <summary>
-        /// Computed from whatever collection is current. It has no change notification of its own.
+        /// Computed from whatever collection is current, and notified whenever it is replaced.
         /// </summary>
         public bool CardsInList
         {
@@ -147,13 +148,13 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
         public string SelectedCamera
         {
             get { return _selectedCamera; }
-            // Saved to ConfigSettings only on change. A null value would throw at ToString.
+            // Saved to ConfigSettings only on change, a cleared selection too.
             set
             {
                 if (value != _selectedCamera)
                 {
                     _selectedCamera = value;
-                    ConfigSettings.SelectedCamera = value.ToString();
+                    ConfigSettings.SelectedCamera = value;
                 }
                 
                 RaisePropertyChanged(nameof(SelectedCamera));

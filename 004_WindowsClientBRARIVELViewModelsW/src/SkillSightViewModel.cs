@@ -58,7 +58,7 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 		/// <summary>
 		/// Rebuilds the record list from the applet's Details XML, then resets the filters and
 		/// refilters. Any exception, such as a missing required attribute, is swallowed, and the
-		/// records parsed before the failure stay in the list.
+		/// list and filters are then rebuilt empty.
 		/// </summary>
 		public void LoadAppletData()
 		{
@@ -121,6 +121,9 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 			catch(Exception)
 			{
 				//Silent Fail
+				this._appDataResults.Clear();
+				this.LoadFilters();
+				this.Filter();
 			}
 		}
 		#endregion
