@@ -166,6 +166,9 @@ namespace WindowsClientBRARIVEL.Tests
             Assert.Empty(viewModel.TrainingResultList);
             viewModel.IsIncorporated = true;
             Assert.Equal("Provider Acme, Category = Safety, Group = South, With Registered Company No's", viewModel.FilterSummary);
+            // A selector that clears its selection sets null, which filters nothing.
+            viewModel.SelectedGroup = null;
+            Assert.Equal(new[] { "Scaffolding" }, Titles(viewModel));
 
             var empty = LoadedSkillSight(string.Empty);
             Assert.Equal("0 records", empty.TrainingResultSummary);

@@ -113,8 +113,8 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 						this._appDataResults.Add(course);
 					}
 				}
-				// LoadFilters must run before Filter, because Filter calls Equals on the selected
-				// values and they are null until LoadFilters sets them.
+				// LoadFilters runs before Filter, so the list is rebuilt with every selection back
+				// at "-".
 				this.LoadFilters();
 				this.Filter();
 			}
@@ -409,20 +409,20 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 
 		/// <summary>
 		/// Applies every non-default filter in turn to a copy of the full record set, so the
-		/// filters combine with AND. It throws if any selection is still null.
+		/// filters combine with AND. A null selection, as a cleared selector sets, filters nothing.
 		/// </summary>
 		private void Filter()
 		{
 			List<TrainingCourse> filteredResults = new List<TrainingCourse>(this._appDataResults);
-			if (!this._selectedProvider.Equals(this._defaultSelection))
+			if (this._selectedProvider != null && !this._selectedProvider.Equals(this._defaultSelection))
 			{
 				filteredResults = filteredResults.Where(r => this.FilterByProvider(r)).ToList();
 			}
-			if (!this._selectedCategory.Equals(this._defaultSelection))
+			if (this._selectedCategory != null && !this._selectedCategory.Equals(this._defaultSelection))
 			{
 				filteredResults = filteredResults.Where(r => this.FilterByCategory(r)).ToList();
 			}
-			if (!this._selectedGroup.Equals(this._defaultSelection))
+			if (this._selectedGroup != null && !this._selectedGroup.Equals(this._defaultSelection))
 			{
 				filteredResults = filteredResults.Where(r => this.FilterByGroup(r)).ToList();
 			}
