@@ -12,7 +12,7 @@ namespace WindowsClientBRARIVEL.Data.Repository {
 
     public class CardScanRepository : ICardScanRepository {
 
-        private IMapper em;
+        private IMapper mapper;
 
         /// <summary>
         /// One mapper per repository instance. ReverseMap gives both directions between the applet
@@ -29,19 +29,19 @@ namespace WindowsClientBRARIVEL.Data.Repository {
                 cfg.CreateMap<ThirdPartyAppletData, DBThirdPartyAppletData>().ReverseMap();
                 cfg.CreateMap<DBCardScan, BRARIVELAppletDataLite>();
             });
-            em = config.CreateMapper();
+            mapper = config.CreateMapper();
         }
 
         public BRARIVELAppletData GetById(Guid id) {
             using (var brarivelContext = new BRARIVELContext()) {
                 // When no row matches, FirstOrDefault yields null and the mapped result is null.
-                return em.Map<BRARIVELAppletData>(brarivelContext.CardScans.Where(p => p.Id == id).FirstOrDefault());
+                return mapper.Map<BRARIVELAppletData>(brarivelContext.CardScans.Where(p => p.Id == id).FirstOrDefault());
             }
         }
 
         public BRARIVELAppletData GetByQRText(string qrText) {
             using (var brarivelContext = new BRARIVELContext()) {
-                return em.Map<BRARIVELAppletData>(brarivelContext.CardScans.Where(p => p.QRText == qrText).FirstOrDefault());
+                return mapper.Map<BRARIVELAppletData>(brarivelContext.CardScans.Where(p => p.QRText == qrText).FirstOrDefault());
             }
         }
 
@@ -82,7 +82,7 @@ namespace WindowsClientBRARIVEL.Data.Repository {
                 }
             }
 
-            var dbEntity = em.Map<DBCardScan>(entity);
+            var dbEntity = mapper.Map<DBCardScan>(entity);
             using (var brarivelContext = new BRARIVELContext()) {
                 brarivelContext.CardScans.Add(dbEntity);
                 brarivelContext.SaveChanges();
@@ -90,7 +90,7 @@ namespace WindowsClientBRARIVEL.Data.Repository {
 
             // The result is mapped from the saved entity, so it reflects what was written rather
             // than the input object.
-            return em.Map<BRARIVELAppletData>(dbEntity);
+            return mapper.Map<BRARIVELAppletData>(dbEntity);
         }
 
         public void Update(BRARIVELAppletData entity) {
@@ -168,13 +168,13 @@ namespace WindowsClientBRARIVEL.Data.Repository {
             using (var brarivelContext = new BRARIVELContext()) {
                 // Mapping runs inside the using block because it reads the rows while the context
                 // is still open.
-                return em.Map<IQueryable<DBCardScan>, List<T>>(brarivelContext.CardScans);
+                return mapper.Map<IQueryable<DBCardScan>, List<T>>(brarivelContext.CardScans);
             }
         }
 
         public List<T> GetAllByStatus<T>(CardScanStatus cardScanStatus) {
             using (var brarivelContext = new BRARIVELContext()) {
-                return em.Map<IQueryable<DBCardScan>, List<T>>(brarivelContext.CardScans.Where(p => (int)p.CardScanStatus == (int)cardScanStatus));
+                return mapper.Map<IQueryable<DBCardScan>, List<T>>(brarivelContext.CardScans.Where(p => p.CardScanStatus == cardScanStatus));
             }
         }
 
@@ -186,9 +186,9 @@ namespace WindowsClientBRARIVEL.Data.Repository {
             using (var brarivelContext = new BRARIVELContext()) {
                 IQueryable<DBCardScan> data;
                 if (!cardScanStatus.Equals(CardScanStatus.All)) {
-                    data = brarivelContext.CardScans.Where(p => (int)p.CardScanStatus == (int)cardScanStatus).AsQueryable();
+                    data = brarivelContext.CardScans.Where(p => p.CardScanStatus == cardScanStatus);
                 } else {
-                    data = brarivelContext.CardScans.AsQueryable();
+                    data = brarivelContext.CardScans;
                 }
 
                 switch (sortBy) {
@@ -219,8 +219,7 @@ namespace WindowsClientBRARIVEL.Data.Repository {
                     break;
                 }
 
-                var List = data.ToList();
-                return em.Map<List<DBCardScan>, List<T>>(List);
+                return mapper.Map<List<DBCardScan>, List<T>>(data.ToList());
             }
         }
 
@@ -233,9 +232,9 @@ namespace WindowsClientBRARIVEL.Data.Repository {
                 IQueryable<DBCardScan> data = null;
                 if (filter.Equals(FilterBy.All)) {
                     if (!cardScanStatus.Equals(CardScanStatus.All)) {
-                        data = brarivelContext.CardScans.Where(p => (int)p.CardScanStatus == (int)cardScanStatus).AsQueryable();
+                        data = brarivelContext.CardScans.Where(p => p.CardScanStatus == cardScanStatus);
                     } else {
-                        data = brarivelContext.CardScans.AsQueryable();
+                        data = brarivelContext.CardScans;
                     }
                 } else {
                     // For example, Week run at any time on a given day keeps rows created on or
@@ -255,9 +254,9 @@ namespace WindowsClientBRARIVEL.Data.Repository {
                     }
 
                     if (!cardScanStatus.Equals(CardScanStatus.All)) {
-                        data = brarivelContext.CardScans.Where(p => p.CreatedDate.CompareTo(fromDateTime) >= 0 && (int)p.CardScanStatus == (int)cardScanStatus).AsQueryable();
+                        data = brarivelContext.CardScans.Where(p => p.CreatedDate.CompareTo(fromDateTime) >= 0 && p.CardScanStatus == cardScanStatus);
                     } else {
-                        data = brarivelContext.CardScans.Where(p => p.CreatedDate.CompareTo(fromDateTime) >= 0).AsQueryable();
+                        data = brarivelContext.CardScans.Where(p => p.CreatedDate.CompareTo(fromDateTime) >= 0);
                     }
                 }
 
@@ -296,8 +295,7 @@ namespace WindowsClientBRARIVEL.Data.Repository {
                     data = data.Where(p => (p.Title + p.Initial + p.Surname + p.RegNo).ToLower().Contains(filterText));
                 }
 
-                var List = data.ToList();
-                return em.Map<List<DBCardScan>, List<T>>(List);
+                return mapper.Map<List<DBCardScan>, List<T>>(data.ToList());
             }
         }
 
@@ -306,20 +304,20 @@ namespace WindowsClientBRARIVEL.Data.Repository {
         /// </summary>
         public int GetNoOfRejected() {
             using (var brarivelContext = new BRARIVELContext()) {
-                return brarivelContext.CardScans.Where(p => (int)p.CardScanStatus == (int)CardScanStatus.Failed).ToList().Count;
+                return brarivelContext.CardScans.Where(p => p.CardScanStatus == CardScanStatus.Failed).ToList().Count;
             }
         }
 
         public int GetNoOfPending() {
             using (var brarivelContext = new BRARIVELContext()) {
-                return brarivelContext.CardScans.Where(p => (int)p.CardScanStatus == (int)CardScanStatus.Pending).ToList().Count;
+                return brarivelContext.CardScans.Where(p => p.CardScanStatus == CardScanStatus.Pending).ToList().Count;
             }
         }
 
         public int GetNoOfNewSuccessful() {
             using (var brarivelContext = new BRARIVELContext()) {
                 // New means successful and not yet marked as viewed.
-                return brarivelContext.CardScans.Where(p => (int)p.CardScanStatus == (int)CardScanStatus.Success && !p.Viewed).ToList().Count;
+                return brarivelContext.CardScans.Where(p => p.CardScanStatus == CardScanStatus.Success && !p.Viewed).ToList().Count;
             }
         }
 
