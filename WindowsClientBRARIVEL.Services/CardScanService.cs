@@ -42,9 +42,9 @@ namespace WindowsClientBRARIVEL.Services
             return _cardScanRepository.GetAllByStatus<T>(cardScanStatus);
         }
 
-        public List<T> GetCardScans<T>(FilterBy _filter, SortBy _sortBy, CardScanStatus _cardScanStatus, string filterText = null)
+        public List<T> GetCardScans<T>(FilterBy filter, SortBy sortBy, CardScanStatus cardScanStatus, string filterText = null)
         {
-            return _cardScanRepository.GetAllByFilter<T>(_filter, _sortBy, _cardScanStatus, filterText);
+            return _cardScanRepository.GetAllByFilter<T>(filter, sortBy, cardScanStatus, filterText);
         }
 
         public DashboardStats GetDashboardStats()

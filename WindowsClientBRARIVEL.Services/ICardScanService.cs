@@ -19,7 +19,7 @@ namespace WindowsClientBRARIVEL.Services
         /// <summary>
         /// filterText is optional; omitting it applies only the filter, sort and status arguments.
         /// </summary>
-        List<T> GetCardScans<T>(FilterBy _filter, SortBy _sortBy, CardScanStatus _cardScanStatus, string filterText = null);
+        List<T> GetCardScans<T>(FilterBy filter, SortBy sortBy, CardScanStatus cardScanStatus, string filterText = null);
         DashboardStats GetDashboardStats();
         void Update(BRARIVELAppletData entity);
         void UpdateCardScanStatus(Guid Id, CardScanStatus cardScanStatus, string rejectedMessage);

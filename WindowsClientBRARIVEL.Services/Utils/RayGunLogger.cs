@@ -10,17 +10,17 @@ namespace WindowsClientBRARIVEL.Services.Utils
 {
     /// <summary>
     /// Static holder for the crash-reporting client; Init must run before any Send or
-    /// LogUserRating, or clientMVC is null and the call throws.
+    /// LogUserRating, or raygunClient is null and the call throws.
     /// </summary>
     public static class RayGunLogger
     {
-        static RaygunClient clientMVC;
+        static RaygunClient raygunClient;
         static IList<string> tags;
         static RaygunIdentifierMessage raygunIdentifier;
         public static void Init(string apiKey, string platform)
         {
-            clientMVC = new RaygunClient(apiKey);
-            clientMVC.ApplicationVersion = ConfigSettings.AppVersion;
+            raygunClient = new RaygunClient(apiKey);
+            raygunClient.ApplicationVersion = ConfigSettings.AppVersion;
             // A null platform falls back to "Card Reader", so every report carries exactly one
             // tag.
             tags = new List<string>() { platform ?? "Card Reader" };
@@ -41,7 +41,7 @@ namespace WindowsClientBRARIVEL.Services.Utils
                 dictionary = new Dictionary<string, string>();
                 dictionary.Add("MessageToCaller", message);
             }
-            clientMVC.Send(e, tags, dictionary, raygunIdentifier);
+            raygunClient.Send(e, tags, dictionary, raygunIdentifier);
 
         }
 
@@ -50,7 +50,7 @@ namespace WindowsClientBRARIVEL.Services.Utils
             var dictionary = new Dictionary<string, int>() { { "Score", score } };
             // A rating is sent as a synthetic exception so it travels the same reporting path,
             // with the score in custom data.
-            clientMVC.Send(new UserRatingException(score), tags, dictionary, raygunIdentifier);
+            raygunClient.Send(new UserRatingException(score), tags, dictionary, raygunIdentifier);
         }
 
         public static void Send(SmartcardClientError sdkError)
@@ -80,7 +80,7 @@ namespace WindowsClientBRARIVEL.Services.Utils
                 // lost.
                 outerException = new SmartcardClientException("Smartcard Sdk Error: Error details unavailable.");
             }
-            clientMVC.Send(outerException, tags, errorDetails, raygunIdentifier);
+            raygunClient.Send(outerException, tags, errorDetails, raygunIdentifier);
         }
     }
 }
