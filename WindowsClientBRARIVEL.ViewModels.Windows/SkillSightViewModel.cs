@@ -23,16 +23,16 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 		#region Private Members
 		private ICardScanService _cardScanService;
 		private List<TrainingCourse> _appDataResults;
-		private ThirdPartyAppletData _debugApplet;
+		private ThirdPartyAppletData _appletData;
 		private string _brarivelNo;
 		private bool _offlineRead;
 
 		private ObservableCollection<TrainingCourse> _trainingResults;
 		private ObservableCollection<string> _providers;
-		private ObservableCollection<string> _defaultResults;
+		private ObservableCollection<string> _projects;
 		private bool _incorporated;
 		private string _selectedProvider;
-		private string _filterName;
+		private string _filterProviderName;
 		private ObservableCollection<string> _categories;
 		private string _selectedCategory;
 		private string _filterCategoryName;
@@ -69,9 +69,9 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 				XmlDocument xmlAppletData = new XmlDocument();
 				// Empty or null Details leaves the list empty but still resets the filters, so the
 				// selections become "-" and the view shows 0 records.
-				if (!String.IsNullOrEmpty(this._debugApplet.Details))
+				if (!String.IsNullOrEmpty(this._appletData.Details))
 				{
-					xmlAppletData.LoadXml(this._debugApplet.Details);
+					xmlAppletData.LoadXml(this._appletData.Details);
 					foreach (XmlNode node in xmlAppletData.SelectNodes("//Course"))
 					{
 						course = new TrainingCourse();
@@ -131,11 +131,11 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 		#region Properties
 		public ThirdPartyAppletData AppletData
 		{
-			get { return this._debugApplet; }
+			get { return this._appletData; }
 			set
 			{
-				if (value != this._debugApplet)
-					this._debugApplet = value;
+				if (value != this._appletData)
+					this._appletData = value;
 				RaisePropertyChanged("AppletData");
 			}
 		}
@@ -182,8 +182,7 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 		{
 			get
 			{
-				string result = String.Format("{0} record", this._trainingResults?.Count) + (this._trainingResults?.Count != 1 ? "s" : String.Empty);
-				return result;
+				return String.Format("{0} record", this._trainingResults?.Count) + (this._trainingResults?.Count != 1 ? "s" : String.Empty);
 			}
 		}
 
@@ -234,11 +233,11 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 
 		public ObservableCollection<string> ProjectCollection
 		{
-			get { return this._defaultResults; }
+			get { return this._projects; }
 			set
 			{
-				if (value != this._defaultResults)
-					this._defaultResults = value;
+				if (value != this._projects)
+					this._projects = value;
 				RaisePropertyChanged("ProjectCollection");
 			}
 		}
@@ -279,10 +278,10 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 		/// </summary>
 		public string ProviderFilterName
 		{
-			get { return this._filterName; }
+			get { return this._filterProviderName; }
 			set
 			{
-				this._filterName = value;
+				this._filterProviderName = value;
 			}
 		}
 
@@ -382,9 +381,9 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 		{
 			// Blank providers are left out, then "-" goes first to mean no filter, e.g.
 			// {"B","A","B"} gives "-","A","B".
-			List<string> tmp = this._appDataResults.Where(r => !String.IsNullOrEmpty(r.Provider)).Select(r => r.Provider).Distinct().OrderBy(r => r).ToList();
-			tmp.Insert(0, this._defaultSelection);
-			this.ProviderCollection = new ObservableCollection<string>(tmp);
+			List<string> providerTmp = this._appDataResults.Where(r => !String.IsNullOrEmpty(r.Provider)).Select(r => r.Provider).Distinct().OrderBy(r => r).ToList();
+			providerTmp.Insert(0, this._defaultSelection);
+			this.ProviderCollection = new ObservableCollection<string>(providerTmp);
 			// Sets the field directly so the Filter call in the setter is skipped while the
 			// collections are still being rebuilt; LoadAppletData filters once at the end.
 			this._selectedProvider = this._defaultSelection;
@@ -465,19 +464,17 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 				// The proxy is used only when a proxy URI is configured.
 				if (!String.IsNullOrEmpty(ConfigSettings.ProxyUri))
 				{
-					NetworkCredential MyCred = new NetworkCredential(ConfigSettings.ProxyUsername, ConfigSettings.ProxyPassword);
-					IWebProxy WPx = new RPLWebProxy
+					httpRequestQual.Proxy = new RPLWebProxy
 					{
 						ProxyURL = ConfigSettings.ProxyUri,
-						Credentials = MyCred
+						Credentials = new NetworkCredential(ConfigSettings.ProxyUsername, ConfigSettings.ProxyPassword)
 					};
-					httpRequestQual.Proxy = WPx;
 				}
 
 				string apiResponse = null;
 				try
 				{
-					using (var response = (HttpWebResponse)httpRequestQual.GetResponse())
+					using (var response = httpRequestQual.GetResponse())
 					using (var stream = response.GetResponseStream())
 					using (var reader = new StreamReader(stream))
 						apiResponse = reader.ReadToEnd();
@@ -493,8 +490,8 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 
 					// Changes the applet object in place before saving it, so the AppletData
 					// property sees the new Details too.
-					this._debugApplet.Details = response.Data;
-					this._cardScanService.UpdateThirdPartyApplet(this._debugApplet);
+					this._appletData.Details = response.Data;
+					this._cardScanService.UpdateThirdPartyApplet(this._appletData);
 
 					this.LoadAppletData();
 					this.OfflineRead = true;
@@ -660,8 +657,7 @@ namespace WindowsClientBRARIVEL.ViewModels.Windows
 					// No expiry date means it never expires.
 					if(this._expiry.HasValue)
 					{
-						var tmp = this._expiry.Value.Date;
-						return tmp.Add(new TimeSpan(23, 59, 59)) < DateTime.Now;
+						return this._expiry.Value.Date.Add(new TimeSpan(23, 59, 59)) < DateTime.Now;
 					}
 					else
 					{
