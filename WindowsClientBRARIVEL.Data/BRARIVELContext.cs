@@ -57,7 +57,7 @@ namespace WindowsClientBRARIVEL.Data
                     // One timestamp per entity, in local time, so a new record gets identical
                     // created and updated times.
                     var now = DateTime.Now;
-                    if (entityEntry.State == System.Data.Entity.EntityState.Added)
+                    if (entityEntry.State == EntityState.Added)
                     {
                         currentEntity.CreatedBy = currentUsername;
                         currentEntity.CreatedDate = now;
